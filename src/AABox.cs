@@ -198,7 +198,7 @@ namespace LORRARO
 		/// A negative location, as returned for an attribute the shader does not use, skips that
 		/// attribute.
 		/// </summary>
-		public void Render (int vertexLocation, int normalLocation)
+		public void Render (int vertexLocation, int normalLocation = -1)
 		{
 			gl.BindVertexArray (_vao);
 			

@@ -347,6 +347,7 @@ namespace LORRARO {
             string versionstring = Marshal.PtrToStringAnsi(gl.GetString(gl.VERSION));
             string vendorstring = Marshal.PtrToStringAnsi(gl.GetString(gl.VENDOR));
             string rendererstring = Marshal.PtrToStringAnsi(gl.GetString(gl.RENDERER));
+            Console.WriteLine(versionstring + " - " + vendorstring + " - " + rendererstring);
 
             _progHFRT = new HeightfieldRaytraceProgram();
             _progMaxMipMap = new MaxMipMapProgram();

@@ -154,6 +154,9 @@ namespace LORRARO
 		
 		public void Delete ()
 		{
+			foreach (Shader shader in shaders)
+				gl.DeleteShader (shader.id);
+			gl.DeleteProgram (id);
 		}
 
 		////////////////////////////////////////////////////////////////////////////////////////////////////
