@@ -16,7 +16,7 @@ namespace Relief.Tests
         {
             using (ProgramWindow window = ProgramWindow.Start())
             {
-                string output = window.Output.ToString();
+                string output = window.Output;
                 Assert.StartsWith("LU Echtzeitgraphik 2014 - Relief", window.Text);
                 Assert.Equal(new System.Drawing.Size(640, 480), window.ClientSize);
                 Assert.NotNull(window.Icon);
@@ -37,7 +37,7 @@ namespace Relief.Tests
             {
                 window.SeekTo(100);
                 window.Frames(1.0);
-                Assert.Contains("Copy Frame", window.Output.ToString());
+                Assert.Contains("Copy Frame", window.Output);
                 float[] heights = window.ReadTexture("_textureHeightField");
                 Assert.Equal(513 * 513, heights.Length);
                 Assert.InRange(heights[0], 0.95f, 1.0f);
@@ -98,9 +98,12 @@ namespace Relief.Tests
             {
                 foreach (var seek in new[] { Tuple.Create(Keys.Right, 5), Tuple.Create(Keys.Right | Keys.Control, 30), Tuple.Create(Keys.Left, -5), Tuple.Create(Keys.Left | Keys.Control, -30) })
                 {
-                    double before = window.Time;
-                    window.Key(seek.Item1);
-                    Assert.InRange(window.Time - before, seek.Item2 - 0.05, seek.Item2 + 0.2);
+                    double jump = window.Do(() => {
+                        double before = window.Time;
+                        window.Key(seek.Item1);
+                        return window.Time - before;
+                    });
+                    Assert.InRange(jump, seek.Item2 - 0.01, seek.Item2 + 0.05);
                 }
                 window.Frames(0.5);
                 Assert.InRange(window.Video.SampleTime, window.Time - 0.2, window.Time + 0.1);
@@ -130,7 +133,7 @@ namespace Relief.Tests
                 window.Key(Keys.OemMinus);
                 window.Key(Keys.Subtract);
                 Assert.Equal(5, window.Get<int>("_minLevel"));
-                string output = window.Output.ToString();
+                string output = window.Output;
                 Assert.Contains("minLevel = 0", output);
                 Assert.Contains("minLevel = 8", output);
                 Assert.DoesNotContain("minLevel = 9", output);

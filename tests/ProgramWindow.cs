@@ -22,19 +22,25 @@ namespace Relief.Tests
     public class ProgramWindow : MainWindow
     {
         public static readonly string BinDir = Path.GetDirectoryName(typeof(ProgramWindow).Assembly.Location);
-        public readonly StringWriter Output = new StringWriter();
+        readonly StringWriter _output = new StringWriter();
+        readonly TextWriter _synchronizedOutput;
         readonly TextWriter _console = Console.Out;
         Thread _thread;
 
+        ProgramWindow() { _synchronizedOutput = TextWriter.Synchronized(_output); }
+
+        /// <summary>What the program has printed so far.</summary>
+        public string Output { get { lock (_synchronizedOutput) return _output.ToString(); } }
+
         /// <summary>
-        /// Starts the program; lavfiVideo, when given, is an ffmpeg lavfi source that replaces
-        /// demoFinal.avi in the working folder.
+        /// Starts the program in dir, or a new working folder; lavfiVideo, when given, is an ffmpeg
+        /// lavfi source that replaces demoFinal.avi there.
         /// </summary>
-        public static ProgramWindow Start(string lavfiVideo = null)
+        public static ProgramWindow Start(string lavfiVideo = null, string dir = null)
         {
-            Directory.SetCurrentDirectory(MakeWorkingFolder(lavfiVideo));
+            Directory.SetCurrentDirectory(dir ?? MakeWorkingFolder(lavfiVideo));
             ProgramWindow window = new ProgramWindow();
-            Console.SetOut(TextWriter.Synchronized(window.Output));
+            Console.SetOut(window._synchronizedOutput);
             ManualResetEvent shown = new ManualResetEvent(false);
             window.Shown += (sender, e) => shown.Set();
             window._thread = new Thread(() => {
