@@ -8,13 +8,13 @@ namespace OpenGL4NET
 {
     public class RenderingContextSetting
     {
-        public enum ProfileEnum { Core = 0x1, Compatibility = 0x2 }
-        public enum ContextEnum { Normal = 0x0, ForwardCompatible = 0x2 }
+        // GLX_CONTEXT_CORE_PROFILE_BIT_ARB and GLX_CONTEXT_FORWARD_COMPATIBLE_BIT_ARB.
+        public enum ProfileEnum { Core = 0x1 }
+        public enum ContextEnum { ForwardCompatible = 0x2 }
 
-        public int majorVersion = 1;
-        public int minorVersion = 0;
-        public ProfileEnum profile = ProfileEnum.Compatibility;
-        public ContextEnum context = ContextEnum.Normal;
+        public int majorVersion, minorVersion;
+        public ProfileEnum profile;
+        public ContextEnum context;
     }
 
     public class RenderingContext
