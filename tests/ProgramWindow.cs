@@ -98,7 +98,6 @@ namespace Relief.Tests
         public double Time { get { return (double)Call("GetTime"); } }
 
         public T Get<T>(string field) { return (T)Field(field).GetValue(this); }
-        public void Set(string field, object value) { Field(field).SetValue(this, value); }
         static FieldInfo Field(string name) { return typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance); }
         public object Call(string method, params object[] args)
         {
