@@ -95,13 +95,13 @@ namespace Relief.Tests
             Frames(0.2);
         }
 
-        public double Time { get { return (double)Call("GetTime"); } }
+        public double Time { get { return (double)Call(this, "GetTime"); } }
 
         public T Get<T>(string field) { return (T)Field(field).GetValue(this); }
-        static FieldInfo Field(string name) { return typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance); }
-        public object Call(string method, params object[] args)
+        public static FieldInfo Field(string name) { return typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance); }
+        public static object Call(MainWindow window, string method, params object[] args)
         {
-            return typeof(MainWindow).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, args);
+            return typeof(MainWindow).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, args);
         }
 
         public HeightfieldRaytraceProgram Raytrace { get { return Get<HeightfieldRaytraceProgram>("_progHFRT"); } }
@@ -122,12 +122,8 @@ namespace Relief.Tests
 
         float[] ReadTextureHere(string field, int level)
         {
-            uint texture = Get<uint>(field);
-            OpenGL4NET.gl.BindTexture(OpenGL4NET.gl.TEXTURE_2D, texture);
-            int width, height;
-            glGetTexLevelParameteriv(OpenGL4NET.gl.TEXTURE_2D, level, 0x1000, out width);
-            glGetTexLevelParameteriv(OpenGL4NET.gl.TEXTURE_2D, level, 0x1001, out height);
-            float[] pixels = new float[width * height];
+            OpenGL4NET.gl.BindTexture(OpenGL4NET.gl.TEXTURE_2D, Get<uint>(field));
+            float[] pixels = new float[LevelSize(level, 0x1000) * LevelSize(level, 0x1001)];
             glGetTexImage(OpenGL4NET.gl.TEXTURE_2D, level, OpenGL4NET.gl.RED, OpenGL4NET.gl.FLOAT, pixels);
             OpenGL4NET.gl.BindTexture(OpenGL4NET.gl.TEXTURE_2D, 0);
             return pixels;
@@ -138,10 +134,17 @@ namespace Relief.Tests
         int TextureWidthHere(string field)
         {
             OpenGL4NET.gl.BindTexture(OpenGL4NET.gl.TEXTURE_2D, Get<uint>(field));
-            int width;
-            glGetTexLevelParameteriv(OpenGL4NET.gl.TEXTURE_2D, 0, 0x1000, out width);
+            int width = LevelSize(0, 0x1000);
             OpenGL4NET.gl.BindTexture(OpenGL4NET.gl.TEXTURE_2D, 0);
             return width;
+        }
+
+        /// <summary>GL_TEXTURE_WIDTH (0x1000) or GL_TEXTURE_HEIGHT (0x1001) of the bound 2D texture.</summary>
+        static int LevelSize(int level, uint pname)
+        {
+            int size;
+            glGetTexLevelParameteriv(OpenGL4NET.gl.TEXTURE_2D, level, pname, out size);
+            return size;
         }
 
         /// <summary>What the window shows.</summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using LORRARO;
@@ -14,11 +13,6 @@ namespace Relief.Tests
     /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
     public class RuleTests
     {
-        static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-        }
-
         /// <summary>
         /// A MainWindow as constructed, before Init; its finalizer is suppressed, since Dispose
         /// expects the programs that Init creates.
@@ -28,11 +22,6 @@ namespace Relief.Tests
             MainWindow window = new MainWindow();
             GC.SuppressFinalize(window);
             return window;
-        }
-
-        static FieldInfo Field(string name)
-        {
-            return typeof(MainWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
         }
 
         [Fact]
@@ -48,12 +37,12 @@ namespace Relief.Tests
 
             {
                 MainWindow window = Constructed();
-                object vignetting = Field("keyFramesVignetting").GetValue(window);
-                Assert.Equal(10.0, (double)Call(window, "Interpolate", vignetting, 0.0));
-                Assert.Equal(0.6, (double)Call(window, "Interpolate", vignetting, 200.0));
-                Assert.Equal(0.7, (double)Call(window, "Interpolate", vignetting, 48.0));
-                Assert.Equal(5.5, (double)Call(window, "Interpolate", vignetting, 7.0), 9);
-                Assert.Equal(0.525, (double)Call(window, "Interpolate", Field("keyFramesBrightness").GetValue(window), 7.5), 9);
+                object vignetting = ProgramWindow.Field("keyFramesVignetting").GetValue(window);
+                Assert.Equal(10.0, (double)ProgramWindow.Call(window, "Interpolate", vignetting, 0.0));
+                Assert.Equal(0.6, (double)ProgramWindow.Call(window, "Interpolate", vignetting, 200.0));
+                Assert.Equal(0.7, (double)ProgramWindow.Call(window, "Interpolate", vignetting, 48.0));
+                Assert.Equal(5.5, (double)ProgramWindow.Call(window, "Interpolate", vignetting, 7.0), 9);
+                Assert.Equal(0.525, (double)ProgramWindow.Call(window, "Interpolate", ProgramWindow.Field("keyFramesBrightness").GetValue(window), 7.5), 9);
             }
         }
 
@@ -63,7 +52,7 @@ namespace Relief.Tests
             {
                 MainWindow window = Constructed();
                 window.initKeys();
-                var keys = (List<Tuple<double, double>>)Field("keyFramesBoxHeight").GetValue(window);
+                var keys = (List<Tuple<double, double>>)ProgramWindow.Field("keyFramesBoxHeight").GetValue(window);
                 Assert.Equal(3 + 64 + 3, keys.Count);
                 Assert.Equal(new[] { 0.0, 55.0, 60.0 }, keys.Take(3).Select(k => k.Item1));
                 Assert.Equal(new[] { 141.0, 150.0, 150.1 }, keys.Skip(67).Select(k => k.Item1));
@@ -86,11 +75,11 @@ namespace Relief.Tests
         {
             {
                 MainWindow window = Constructed();
-                Field("_hfSizeX").SetValue(window, x);
-                Field("_hfSizeY").SetValue(window, y);
-                Call(window, "FindPo2");
-                Assert.Equal(size, (int)Field("_hfSizeX").GetValue(window));
-                Assert.Equal(size, (int)Field("_hfSizeY").GetValue(window));
+                ProgramWindow.Field("_hfSizeX").SetValue(window, x);
+                ProgramWindow.Field("_hfSizeY").SetValue(window, y);
+                ProgramWindow.Call(window, "FindPo2");
+                Assert.Equal(size, (int)ProgramWindow.Field("_hfSizeX").GetValue(window));
+                Assert.Equal(size, (int)ProgramWindow.Field("_hfSizeY").GetValue(window));
             }
             Assert.Equal(512, 519.NextLowestPowerOf2());
             Assert.Equal(256, 512.NextLowestPowerOf2());
@@ -141,21 +130,21 @@ namespace Relief.Tests
                 + "<k><spline_keyframe_key_position x='5' y='6' z='7'/><spline_keyframe_tangent_position x='5' y='6' z='8'/></k></path>");
             {
                 MainWindow window = Constructed();
-                Field("_camPathControlPoints").SetValue(window, new List<Vector3f>());
-                Field("_camPathTangents").SetValue(window, new List<Vector3f>());
-                Call(window, "readCameraPath");
-                Assert.Equal(3, (int)Field("_camPathKeyframes").GetValue(window));
-                Assert.Equal(new Vector3f(2, 2, 3), ((List<Vector3f>)Field("_camPathTangents").GetValue(window))[0]);
+                ProgramWindow.Field("_camPathControlPoints").SetValue(window, new List<Vector3f>());
+                ProgramWindow.Field("_camPathTangents").SetValue(window, new List<Vector3f>());
+                ProgramWindow.Call(window, "readCameraPath");
+                Assert.Equal(3, (int)ProgramWindow.Field("_camPathKeyframes").GetValue(window));
+                Assert.Equal(new Vector3f(2, 2, 3), ((List<Vector3f>)ProgramWindow.Field("_camPathTangents").GetValue(window))[0]);
 
                 // 147 s over two segments, shifted by 0.5 s: 0.5 s is the first key, 37.25 s the
                 // middle of the first segment, 74 s the second key; beyond the end the last key.
-                Assert.Equal(new Vector3f(2, 4, 6), (Vector3f)Call(window, "interpolateCameraPath", 0.5));
+                Assert.Equal(new Vector3f(2, 4, 6), (Vector3f)ProgramWindow.Call(window, "interpolateCameraPath", 0.5));
                 // Inner points (2, 2, 3) and 2 * (5, 2, 3) - (6, 3, 3) = (4, 1, 3).
-                Vector3f middle = (Vector3f)Call(window, "interpolateCameraPath", 37.25);
+                Vector3f middle = (Vector3f)ProgramWindow.Call(window, "interpolateCameraPath", 37.25);
                 Assert.Equal(2 * (1 + 3 * 2 + 3 * 4 + 5) / 8.0, middle.x, 4);
                 Assert.Equal(2 * (2 + 3 * 2 + 3 * 1 + 2) / 8.0, middle.y, 4);
-                Assert.Equal(new Vector3f(10, 4, 6), (Vector3f)Call(window, "interpolateCameraPath", 74.0));
-                Assert.Equal(new Vector3f(10, 12, 14), (Vector3f)Call(window, "interpolateCameraPath", 200.0));
+                Assert.Equal(new Vector3f(10, 4, 6), (Vector3f)ProgramWindow.Call(window, "interpolateCameraPath", 74.0));
+                Assert.Equal(new Vector3f(10, 12, 14), (Vector3f)ProgramWindow.Call(window, "interpolateCameraPath", 200.0));
             }
         }
 
