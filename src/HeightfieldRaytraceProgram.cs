@@ -121,6 +121,7 @@ namespace LORRARO
             gl.UniformMatrix4fv(ModelMatrixLoc, 1, false, ref modelMatrix);
             // Inverse transpose of the model matrix keeps normals perpendicular to the surface
             // under non-uniform scale.
+            Matrixf modelTransform = modelMatrix;
             modelMatrix.Invert();
             modelMatrix.Transpose();
             gl.UniformMatrix4fv(ModelMatrixITLoc, 1, false, ref modelMatrix);
@@ -133,12 +134,13 @@ namespace LORRARO
             // A negative minLevel always turns border display off, whatever VisBorders says.
             gl.Uniform1i(visBordersLoc, (VisBorders && minLevel >= 0) ? 1 : 0);
             // zScale is the length of the transformed map diagonal divided by the length of a
-            // transformed unit height step. This runs after the inversion, so it uses the inverse
-            // transpose. Example: with identity scaling and a 512 x 512 map it is sqrt(512^2 +
+            // transformed unit height step, both through the model transform without its
+            // translation. Example: with identity scaling and a 512 x 512 map it is sqrt(512^2 +
             // 512^2) / 1, about 724.1.
-            double zScale = Math.Sqrt(modelMatrix.TransformPos(new Vector3f(maxMipSizeX, 0.0f, 0.0f)).LengthSquared()
-                             + modelMatrix.TransformPos(new Vector3f(0.0f, maxMipSizeY, 0.0f)).LengthSquared()) 
-                            / modelMatrix.TransformPos(new Vector3f(0.0f, 0.0f, 1.0f)).Length;
+            Vector3f origin = modelTransform.TransformPos(Vector3f.Zero);
+            double zScale = Math.Sqrt((modelTransform.TransformPos(new Vector3f(maxMipSizeX, 0.0f, 0.0f)) - origin).LengthSquared()
+                             + (modelTransform.TransformPos(new Vector3f(0.0f, maxMipSizeY, 0.0f)) - origin).LengthSquared()) 
+                            / (modelTransform.TransformPos(new Vector3f(0.0f, 0.0f, 1.0f)) - origin).Length;
             gl.Uniform1f(zScaleLoc, (float)zScale);
 
             // Units 0 to 3 hold height field, max mip map, normals and skybox cube map;

@@ -75,11 +75,16 @@ namespace LORRARO {
         /// <param name="t">The interpolation parameter.</param>
         /// <returns>The interpolated quaternion.</returns>
         public Vector4f Slerp(Vector4f qa, Vector4f qb, float t) {
-            // t = 0 returns qa and t = 1 returns qb, with the angle in between shared in
-            // proportion to t.
+            // t = 0 returns qa and t = 1 returns qb (or -qb, the same rotation), with the angle
+            // in between shared in proportion to t.
             Vector4f ret = new Vector4f();
             // Calculate angle between them.
             double cosHalfTheta = qa.w * qb.w + qa.x * qb.x + qa.y * qb.y + qa.z * qb.z;
+            // qb and -qb are the same rotation; take the one nearer qa, so the shorter way is taken.
+            if (cosHalfTheta < 0) {
+                qb = new Vector4f(-qb.x, -qb.y, -qb.z, -qb.w);
+                cosHalfTheta = -cosHalfTheta;
+            }
             // if qa = qb or qa = -qb then theta = 0 and we can return qa
             if (Math.Abs(cosHalfTheta) >= 1.0) {
                 ret.w = qa.w;
@@ -91,8 +96,7 @@ namespace LORRARO {
             // Calculate temporary values.
             float halfTheta = (float)Math.Acos(cosHalfTheta);
             float sinHalfTheta = (float)Math.Sqrt(1.0f - cosHalfTheta * cosHalfTheta);
-            // if theta = 180 degrees then result is not fully defined
-            // we could rotate around any axis normal to qa or qb
+            // if theta is nearly 0 the ratios below divide by almost zero; the average is close enough
             if (Math.Abs(sinHalfTheta) < 0.001) {
                 ret.w = (qa.w * 0.5f + qb.w * 0.5f);
                 ret.x = (qa.x * 0.5f + qb.x * 0.5f);

@@ -404,16 +404,16 @@ namespace LORRARO {
             gl.BindTexture(gl.TEXTURE_2D, _textureHeightfieldNormals);
             gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_MIN_FILTER, gl.LINEAR);
             gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_MAG_FILTER, gl.LINEAR);
-            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_S, gl.CLAMP);
-            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_T, gl.CLAMP);
+            gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_S, gl.CLAMP_TO_EDGE);
+            gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_T, gl.CLAMP_TO_EDGE);
             gl.TexImage2D(gl.TEXTURE_2D, 0, gl.RGBA32F, _hfSizeX, _hfSizeY, 0, gl.RGBA, gl.FLOAT, IntPtr.Zero);
 
             _textureHeightfieldTmp = gl.GenTexture();
             gl.BindTexture(gl.TEXTURE_2D, _textureHeightfieldTmp);
             gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_MIN_FILTER, gl.LINEAR);
             gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_MAG_FILTER, gl.LINEAR);
-            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_S, gl.CLAMP);
-            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_T, gl.CLAMP);
+            gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_S, gl.CLAMP_TO_EDGE);
+            gl.TexParameteri(gl.TEXTURE_2D, gl.TEXTURE_WRAP_T, gl.CLAMP_TO_EDGE);
             gl.TexImage2D(gl.TEXTURE_2D, 0, gl.RGBA32F, _hfSizeX, _hfSizeY, 0, gl.RGBA, gl.FLOAT, IntPtr.Zero);
 
 
@@ -426,7 +426,7 @@ namespace LORRARO {
             gl.TexImage2D(gl.TEXTURE_CUBE_MAP_POSITIVE_Z, 0, "sb_front.png");
             gl.TexImage2D(gl.TEXTURE_CUBE_MAP_NEGATIVE_Z, 0, "sb_back.png");
             gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_MIN_FILTER, gl.LINEAR_MIPMAP_LINEAR);
-            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_MAG_FILTER, gl.LINEAR_MIPMAP_LINEAR);
+            gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_MAG_FILTER, gl.LINEAR);
             gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_S, gl.MIRRORED_REPEAT);
             gl.TexParameteri(gl.TEXTURE_CUBE_MAP, gl.TEXTURE_WRAP_T, gl.MIRRORED_REPEAT);
             gl.GenerateMipmap(gl.TEXTURE_CUBE_MAP);
@@ -501,7 +501,7 @@ namespace LORRARO {
                 }
             }
             gl.BindTexture(gl.TEXTURE_2D, _textureHeightField);
-            gl.TexSubImage2D(gl.TEXTURE_2D, 0, 0, 0, _hfSizeX, _hfSizeY, gl.LUMINANCE, gl.FLOAT, diff);
+            gl.TexSubImage2D(gl.TEXTURE_2D, 0, 0, 0, _hfSizeX, _hfSizeY, gl.RED, gl.FLOAT, diff);
         }
 
         /// <summary>
@@ -588,11 +588,11 @@ namespace LORRARO {
             Console.WriteLine("Frame " + _videoSource.SampleTime);
 
             // A frame not yet taken by CopyVideoFrame is replaced and disposed; only the newest
-            // frame is kept.
+            // frame is kept. The source disposes its frame after this returns, so a copy is kept.
             lock (_frameLock) {
                 if (_videoSourceNewBitmap != null)
                     _videoSourceNewBitmap.Dispose();
-                _videoSourceNewBitmap = eventArgs.Frame;
+                _videoSourceNewBitmap = (Bitmap)eventArgs.Frame.Clone();
             }
         }
 
@@ -635,7 +635,6 @@ namespace LORRARO {
                 gl.TexSubImage2D(gl.TEXTURE_2D, 0, 0, 0, _hfSizeX, _hfSizeY, gl.RGB, gl.UNSIGNED_BYTE, bitmapdata.Scan0);
                 gl.PixelStorei(gl.UNPACK_ROW_LENGTH, 0);
                 frame.UnlockBits(bitmapdata);
-                _videoSourceNewBitmap = null;
                 Console.WriteLine("Copy Frame");
 
                 // Normals, blur and max-mipmap depend on the new heights, so they are rebuilt

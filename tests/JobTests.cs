@@ -43,6 +43,8 @@ namespace Relief.Tests
                 Assert.InRange(heights[heights.Length - 1], 0.95f, 1.0f);
                 Assert.InRange(window.ReadTexture("_textureMaxMipMap", 8)[0], 0.95f, 1.0f);
                 Assert.Equal(5.0, window.Get<System.Collections.Generic.List<Tuple<double, double>>>("keyFramesBoxHeight").Last(k => k.Item1 < 100).Item2);
+                // The 4 x 5 x 4 box (offset by -0.5) gives sqrt(2048^2 + 2560^2) / 4 for the 512 x 512 max-mipmap.
+                Assert.InRange(window.RaytraceUniform(window.Raytrace.zScaleLoc), 819.0f, 820.2f);
                 // Lit relief in the middle, vignetting darkens the corners.
                 int[,] picture = window.Picture();
                 Assert.True(ProgramWindow.Brightness(picture, 320, 240) > 60);

@@ -116,6 +116,10 @@ namespace Relief.Tests
 
         [DllImport("libGL.so.1")] static extern void glGetTexImage(uint target, int level, uint format, uint type, float[] pixels);
         [DllImport("libGL.so.1")] static extern void glGetTexLevelParameteriv(uint target, int level, uint pname, out int value);
+        [DllImport("libGL.so.1")] static extern void glGetUniformfv(uint program, int location, out float value);
+
+        /// <summary>The value of one of the ray tracer's float uniforms.</summary>
+        public float RaytraceUniform(int location) { return Do(() => { float value; glGetUniformfv(Raytrace.id, location, out value); return value; }); }
                 
         /// <summary>Reads the red channel of one of the program's 2D textures at a level.</summary>
         public float[] ReadTexture(string field, int level = 0) { return Do(() => ReadTextureHere(field, level)); }

@@ -117,6 +117,9 @@ namespace Relief.Tests
                 Assert.Equal(0f, window.Slerp(identity, quarter, 0f).z, 5);
                 Assert.Equal(quarter, window.Slerp(quarter, quarter, 0.3f));
                 Assert.Equal(identity, window.Slerp(identity, new Vector4f(0, 0, 0, -1), 0.3f));
+                // -quarter is the same rotation as quarter, and a nearly opposite quaternion is nearly identity.
+                Assert.Equal(Math.Sin(Math.PI / 8), window.Slerp(identity, new Vector4f(0, 0, -quarter.z, -quarter.w), 0.5f).z, 5);
+                Assert.Equal(1.0, window.Slerp(identity, new Vector4f(0, 0, (float)Math.Sin(0.0005), -(float)Math.Cos(0.0005)), 0.5f).w, 5);
             }
         }
 
