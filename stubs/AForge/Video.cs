@@ -19,7 +19,7 @@ namespace AForge.Video {
             Frame = frame;
         }
 
-        // A new bitmap for every frame; the receiver owns and disposes it.
+        // A new bitmap for every frame, disposed by the source once the handlers return.
         public Bitmap Frame { get; }
     }
 
