@@ -249,7 +249,7 @@ namespace LORRARO {
         /// Base values for keyFramesBoxHeight; initKeys drops the entries between 124.2 and 138.6 s
         /// (here the one at 138.0) and inserts a pulse sequence there.
         /// </summary>
-        private Tuple<double, double>[] keyFramesBoxHeight2 = {
+        private Tuple<double, double>[] keyFramesBoxHeightBase = {
 			Tuple.Create(  0.0, 9.0),
             Tuple.Create( 55.0, 9.0),
             Tuple.Create( 60.0, 5.0),
@@ -493,15 +493,15 @@ namespace LORRARO {
         /// </summary>
         protected void SetSphere() {
             double power = (_hfSizeX - 4.0) / _hfSizeX; // border
-            var diff = new float[_hfSizeX * _hfSizeY];
+            var heights = new float[_hfSizeX * _hfSizeY];
             for(int x = 0; x < _hfSizeX; ++x) {
                 for(int y = 0; y < _hfSizeY; ++y) {
                     double xp = (2.0 * x / _hfSizeX) - 1.0, yp = (2.0 * y / _hfSizeY) - 1.0;
-                    diff[x * _hfSizeX + y] = (float)Math.Sqrt(Math.Max(0.0, power - xp * xp - yp * yp));
+                    heights[x * _hfSizeX + y] = (float)Math.Sqrt(Math.Max(0.0, power - xp * xp - yp * yp));
                 }
             }
             gl.BindTexture(gl.TEXTURE_2D, _textureHeightField);
-            gl.TexSubImage2D(gl.TEXTURE_2D, 0, 0, 0, _hfSizeX, _hfSizeY, gl.RED, gl.FLOAT, diff);
+            gl.TexSubImage2D(gl.TEXTURE_2D, 0, 0, 0, _hfSizeX, _hfSizeY, gl.RED, gl.FLOAT, heights);
         }
 
         /// <summary>
@@ -922,11 +922,11 @@ namespace LORRARO {
             keyFramesBoxHeight = new List<Tuple<double, double>>();
             double t1 = 124.2;
             double t2 = 138.6;
-            keyFramesBoxHeight.AddRange(keyFramesBoxHeight2.Where(tu => tu.Item1 < t1));
+            keyFramesBoxHeight.AddRange(keyFramesBoxHeightBase.Where(tu => tu.Item1 < t1));
             for (int i = 1; i <= 64; i++) {
                 keyFramesBoxHeight.Add(Tuple.Create(t1 + i * (t2 - t1) / 64.0, 5.0 + (i % 16 == 0 ? 0.0 : 0.5 * (1 - (i % 2)))));
             }
-            keyFramesBoxHeight.AddRange(keyFramesBoxHeight2.Where(tu => tu.Item1 > t2));
+            keyFramesBoxHeight.AddRange(keyFramesBoxHeightBase.Where(tu => tu.Item1 > t2));
         }
 
         /// <summary>

@@ -199,7 +199,7 @@ namespace LORRARO
 
 		////////////////////////////////////////////////////////////////////////////////////////////////////
 
-		public void UseProgram (uint fragColor, uint texture, uint _grainTexture, long t, int sizeX, int sizeY)
+		public void UseProgram (uint fragColor, uint texture, uint grainTexture, long t, int sizeX, int sizeY)
 		{
 			gl.UseProgram (id);
 			gl.BindFragDataLocation (id, fragColor, "fragColor");
@@ -213,7 +213,7 @@ namespace LORRARO
 			// The grain texture goes on unit 1 so it does not take the place of the input image on
 			// unit 0.
 			gl.ActiveTexture (gl.TEXTURE1);
-			gl.BindTexture (gl.TEXTURE_2D, _grainTexture);
+			gl.BindTexture (gl.TEXTURE_2D, grainTexture);
 			gl.Uniform1i (grainTextureLoc, 1);
 			
 			gl.Uniform1i (timeLoc, (int)t);
