@@ -602,7 +602,7 @@ namespace LORRARO {
         /// </summary>
         private void WindowResize(object sender, EventArgs e) {
             gl.Viewport(0, 0, ClientSize.Width, ClientSize.Height);
-            _projection = Matrixf.Perspective(40f, (float)ClientSize.Width / (float)ClientSize.Height, 0.1f, 2000f);
+            _projection = Matrixf.Perspective(40f, (float)ClientSize.Width / ClientSize.Height, 0.1f, 2000f);
 
             gl.BindTexture(gl.TEXTURE_2D, _textureRenderToFilmGrain);
             gl.TexImage2D(gl.TEXTURE_2D, 0, gl.RGB, ClientSize.Width, ClientSize.Height, 0, gl.RGB, gl.FLOAT, IntPtr.Zero);
